@@ -1,0 +1,110 @@
+// Stand-in for System.Web.Entity's EntityDataSource, which Mono lacks: EntitySetName is the table and
+// Where the page's Entity SQL filter; it selects, inserts and updates through the connection string's
+// provider, converting the values it is given to the columns' types as Entity Framework does.
+using System.Collections;
+using System.Configuration;
+using System.Data;
+using System.Data.Common;
+using System.Text.RegularExpressions;
+
+namespace System.Web.UI.WebControls
+{
+    public class EntityDataSource : DataSourceControl
+    {
+        public string ConnectionString { get; set; }
+        public string EntitySetName { get; set; }
+        public string Where { get; set; }
+
+        protected override DataSourceView GetView(string viewName)
+        {
+            return new EntityDataSourceView(this);
+        }
+    }
+
+    class EntityDataSourceView : DataSourceView
+    {
+        EntityDataSource owner;
+        DbProviderFactory factory;
+        string connectionString;
+
+        public EntityDataSourceView(EntityDataSource owner) : base(owner, "")
+        {
+            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[owner.ConnectionString.Substring("name=".Length)];
+            this.owner = owner;
+            factory = DbProviderFactories.GetFactory(settings.ProviderName);
+            connectionString = settings.ConnectionString;
+        }
+
+        DbCommand Command(string sql)
+        {
+            DbCommand command = factory.CreateCommand();
+            command.Connection = factory.CreateConnection();
+            command.Connection.ConnectionString = connectionString;
+            command.CommandText = sql;
+            return command;
+        }
+
+        DataTable Fill(string where)
+        {
+            DataTable table = new DataTable();
+            DbDataAdapter adapter = factory.CreateDataAdapter();
+            adapter.SelectCommand = Command("select * from " + owner.EntitySetName + " where " + where);
+            using (adapter.SelectCommand.Connection)
+            {
+                adapter.Fill(table);
+            }
+            return table;
+        }
+
+        protected override IEnumerable ExecuteSelect(DataSourceSelectArguments arguments)
+        {
+            string where = Regex.Replace(owner.Where ?? "", @"\bit\.|\bdatetime(?=')", "");
+            return Fill(where.Length == 0 ? "1 = 1" : where).DefaultView;
+        }
+
+        // Runs an insert or update whose parameters are named by column, with each value converted to its column's type.
+        int Execute(string sql, params IDictionary[] values)
+        {
+            DataRow row = Fill("0").NewRow();
+            DbCommand command = Command(sql);
+            foreach (IDictionary dictionary in values)
+            {
+                foreach (DictionaryEntry entry in dictionary)
+                {
+                    row[(string)entry.Key] = entry.Value;
+                    DbParameter parameter = command.CreateParameter();
+                    parameter.ParameterName = "@" + entry.Key;
+                    parameter.Value = row[(string)entry.Key];
+                    command.Parameters.Add(parameter);
+                }
+            }
+            using (command.Connection)
+            {
+                command.Connection.Open();
+                return command.ExecuteNonQuery();
+            }
+        }
+
+        protected override int ExecuteInsert(IDictionary values)
+        {
+            string[] names = new string[values.Count];
+            values.Keys.CopyTo(names, 0);
+            return Execute("insert into " + owner.EntitySetName + " (" + string.Join(", ", names) + ") values (@" + string.Join(", @", names) + ")", values);
+        }
+
+        protected override int ExecuteUpdate(IDictionary keys, IDictionary values, IDictionary oldValues)
+        {
+            string sql = "update " + owner.EntitySetName + " set ";
+            foreach (string name in values.Keys)
+            {
+                sql += name + " = @" + name + ", ";
+            }
+            sql = sql.TrimEnd(',', ' ') + " where 1 = 1";
+            foreach (string name in keys.Keys)
+            {
+                sql += " and " + name + " = @" + name;
+            }
+            return Execute(sql, keys, values);
+        }
+    }
+}
