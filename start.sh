@@ -8,11 +8,8 @@ SITE=$(realpath "${3:-$(dirname "$0")/src/POS_WEB}")
 RUN=$(mktemp -d)
 cat > "$RUN/nginx.conf" <<CONF
 pid $RUN/nginx.pid;
-error_log $RUN/error.log;
 events {}
 http {
-    access_log off;
-    client_body_temp_path $RUN;
     server {
         listen 127.0.0.1:$PORT;
         root $SITE;

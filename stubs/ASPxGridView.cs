@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Drawing;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using DevExpress.Web.ASPxGridView;
@@ -103,8 +102,8 @@ namespace DevExpress.Web.ASPxGridView
     [ParseChildren(true)]
     public class ASPxGridView : WebControl, IPostBackEventHandler, INamingContainer
     {
-        GridViewColumnCollection columns = new GridViewColumnCollection();
         Dictionary<string, GridViewCell> cells = new Dictionary<string, GridViewCell>();
+        Dictionary<GridViewDataColumn, TextBox> editors = new Dictionary<GridViewDataColumn, TextBox>();
         ASPxDataValidationEventArgs failed;
 
         public event EventHandler<ASPxDataInitNewRowEventArgs> InitNewRow;
@@ -120,11 +119,7 @@ namespace DevExpress.Web.ASPxGridView
         public string DataSourceID { get; set; }
         public string KeyFieldName { get; set; }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public GridViewColumnCollection Columns
-        {
-            get { return columns; }
-        }
+        public GridViewColumnCollection Columns { get; } = new GridViewColumnCollection();
 
         // null: no row is edited; "": a new row; else the key of the row being edited.
         string EditingKey
@@ -164,10 +159,11 @@ namespace DevExpress.Web.ASPxGridView
         void Update()
         {
             Controls.Add(new Table());
+            CreateEditRow((Table)Controls[0], true);
             ASPxDataValidationEventArgs validation = new ASPxDataValidationEventArgs();
-            foreach (GridViewDataColumn column in CreateEditRow((Table)Controls[0], true))
+            foreach (KeyValuePair<GridViewDataColumn, TextBox> editor in editors)
             {
-                validation.NewValues[column.FieldName] = Editor(column).Text;
+                validation.NewValues[editor.Key.FieldName] = editor.Value.Text;
             }
             RowValidating(this, validation);
             if (validation.Errors.Count > 0 || validation.RowError != null)
@@ -177,31 +173,23 @@ namespace DevExpress.Web.ASPxGridView
             }
             if (IsNewRowEditing)
             {
-                ASPxDataInsertingEventArgs inserting = new ASPxDataInsertingEventArgs { NewValues = validation.NewValues };
-                RowInserting(this, inserting);
-                View.Insert(inserting.NewValues, (affected, exception) => false);
+                RowInserting(this, new ASPxDataInsertingEventArgs { NewValues = validation.NewValues });
+                View.Insert(validation.NewValues, (affected, exception) => false);
                 RowInserted(this, new ASPxDataInsertedEventArgs());
             }
             else
             {
-                ASPxDataUpdatingEventArgs updating = new ASPxDataUpdatingEventArgs { NewValues = validation.NewValues };
-                RowUpdating(this, updating);
-                View.Update(new OrderedDictionary { { KeyFieldName, EditingKey } }, updating.NewValues, null, (affected, exception) => false);
+                RowUpdating(this, new ASPxDataUpdatingEventArgs { NewValues = validation.NewValues });
+                View.Update(new OrderedDictionary { { KeyFieldName, EditingKey } }, validation.NewValues, null, (affected, exception) => false);
                 RowUpdated(this, new ASPxDataUpdatedEventArgs());
             }
             EditingKey = null;
         }
 
-        TextBox Editor(GridViewDataColumn column)
-        {
-            return (TextBox)cells["E" + column.FieldName].FindControl("Editor");
-        }
-
-        // Builds the edit row's templates and editors, data-bound and holding what was posted; returns the columns that have an editor.
-        List<GridViewDataColumn> CreateEditRow(Table table, bool posted)
+        // Builds the edit row's templates and editors, data-bound and, when posted, holding what was posted.
+        void CreateEditRow(Table table, bool posted)
         {
             TableRow row = AddRow(table, GridViewRowType.InlineEdit, Link("Update", "Update"), Link("Cancel", "Cancel"));
-            List<GridViewDataColumn> edited = new List<GridViewDataColumn>();
             foreach (GridViewDataColumn column in Columns)
             {
                 GridViewCell cell = new GridViewCell { ID = "E" + column.FieldName };
@@ -213,8 +201,8 @@ namespace DevExpress.Web.ASPxGridView
                 }
                 else
                 {
-                    cell.Controls.Add(new TextBox { ID = "Editor" });
-                    edited.Add(column);
+                    editors[column] = new TextBox { ID = "Editor" };
+                    cell.Controls.Add(editors[column]);
                 }
             }
             row.DataBind();
@@ -222,7 +210,6 @@ namespace DevExpress.Web.ASPxGridView
             {
                 LoadPostData(row);
             }
-            return edited;
         }
 
         void LoadPostData(Control control)
@@ -237,28 +224,25 @@ namespace DevExpress.Web.ASPxGridView
 
         void AddEditRow(Table table, object item)
         {
-            List<GridViewDataColumn> edited = CreateEditRow(table, failed != null);
-            IDictionary values = new OrderedDictionary();
+            CreateEditRow(table, failed != null);
+            ASPxDataInitNewRowEventArgs initNewRow = new ASPxDataInitNewRowEventArgs();
             if (failed == null && item == null)
             {
-                ASPxDataInitNewRowEventArgs initNewRow = new ASPxDataInitNewRowEventArgs();
                 InitNewRow(this, initNewRow);
-                values = initNewRow.NewValues;
             }
-            foreach (GridViewDataColumn column in edited)
+            foreach (KeyValuePair<GridViewDataColumn, TextBox> editor in editors)
             {
-                TextBox editor = Editor(column);
                 if (failed == null)
-                    editor.Text = Convert.ToString(item == null ? values[column.FieldName] : DataBinder.GetPropertyValue(item, column.FieldName));
-                CellEditorInitialize(this, new ASPxGridViewEditorEventArgs { Column = column, Editor = editor });
+                    editor.Value.Text = Convert.ToString(item == null ? initNewRow.NewValues[editor.Key.FieldName] : DataBinder.GetPropertyValue(item, editor.Key.FieldName));
+                CellEditorInitialize(this, new ASPxGridViewEditorEventArgs { Column = editor.Key, Editor = editor.Value });
             }
             if (failed != null)
             {
                 foreach (KeyValuePair<GridViewColumn, string> error in failed.Errors)
                 {
-                    cells["E" + ((GridViewDataColumn)error.Key).FieldName].Controls.Add(new Label { Text = error.Value, ForeColor = Color.Red });
+                    cells["E" + ((GridViewDataColumn)error.Key).FieldName].Controls.Add(new Label { Text = error.Value });
                 }
-                table.Rows.Add(new TableRow { Cells = { new TableCell { Text = failed.RowError, ColumnSpan = Columns.Count + 1, ForeColor = Color.Red } } });
+                table.Rows.Add(new TableRow { Cells = { new TableCell { Text = failed.RowError, ColumnSpan = Columns.Count + 1 } } });
             }
         }
 
@@ -284,13 +268,12 @@ namespace DevExpress.Web.ASPxGridView
         {
             base.OnPreRender(e);
             Controls.Clear();
-            cells.Clear();
             View.Select(DataSourceSelectArguments.Empty, Build);
         }
 
         void Build(IEnumerable data)
         {
-            Table table = new Table { BorderWidth = 1, GridLines = GridLines.Both, EnableViewState = false };
+            Table table = new Table { GridLines = GridLines.Both, EnableViewState = false };
             Controls.Add(table);
             TableRow header = AddRow(table, GridViewRowType.Header, Link("New", "New"));
             foreach (GridViewDataColumn column in Columns)

@@ -24,22 +24,20 @@ namespace System.Web.UI.WebControls
     class EntityDataSourceView : DataSourceView
     {
         EntityDataSource owner;
-        DbProviderFactory factory;
-        string connectionString;
 
         public EntityDataSourceView(EntityDataSource owner) : base(owner, "")
         {
-            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[owner.ConnectionString.Substring("name=".Length)];
             this.owner = owner;
-            factory = DbProviderFactories.GetFactory(settings.ProviderName);
-            connectionString = settings.ConnectionString;
         }
 
+        // A command on an open connection to the connection string that ConnectionString names ("name=...").
         DbCommand Command(string sql)
         {
-            DbCommand command = factory.CreateCommand();
-            command.Connection = factory.CreateConnection();
-            command.Connection.ConnectionString = connectionString;
+            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[owner.ConnectionString.Substring("name=".Length)];
+            DbConnection connection = DbProviderFactories.GetFactory(settings.ProviderName).CreateConnection();
+            connection.ConnectionString = settings.ConnectionString;
+            connection.Open();
+            DbCommand command = connection.CreateCommand();
             command.CommandText = sql;
             return command;
         }
@@ -47,11 +45,10 @@ namespace System.Web.UI.WebControls
         DataTable Fill(string where)
         {
             DataTable table = new DataTable();
-            DbDataAdapter adapter = factory.CreateDataAdapter();
-            adapter.SelectCommand = Command("select * from " + owner.EntitySetName + " where " + where);
-            using (adapter.SelectCommand.Connection)
+            DbCommand command = Command("select * from " + owner.EntitySetName + " where " + where);
+            using (command.Connection)
             {
-                adapter.Fill(table);
+                table.Load(command.ExecuteReader());
             }
             return table;
         }
@@ -67,20 +64,19 @@ namespace System.Web.UI.WebControls
         {
             DataRow row = Fill("0").NewRow();
             DbCommand command = Command(sql);
-            foreach (IDictionary dictionary in values)
-            {
-                foreach (DictionaryEntry entry in dictionary)
-                {
-                    row[(string)entry.Key] = entry.Value;
-                    DbParameter parameter = command.CreateParameter();
-                    parameter.ParameterName = "@" + entry.Key;
-                    parameter.Value = row[(string)entry.Key];
-                    command.Parameters.Add(parameter);
-                }
-            }
             using (command.Connection)
             {
-                command.Connection.Open();
+                foreach (IDictionary dictionary in values)
+                {
+                    foreach (DictionaryEntry entry in dictionary)
+                    {
+                        row[(string)entry.Key] = entry.Value;
+                        DbParameter parameter = command.CreateParameter();
+                        parameter.ParameterName = "@" + entry.Key;
+                        parameter.Value = row[(string)entry.Key];
+                        command.Parameters.Add(parameter);
+                    }
+                }
                 return command.ExecuteNonQuery();
             }
         }
@@ -94,17 +90,16 @@ namespace System.Web.UI.WebControls
 
         protected override int ExecuteUpdate(IDictionary keys, IDictionary values, IDictionary oldValues)
         {
-            string sql = "update " + owner.EntitySetName + " set ";
+            string sql = "";
             foreach (string name in values.Keys)
             {
-                sql += name + " = @" + name + ", ";
+                sql += ", " + name + " = @" + name;
             }
-            sql = sql.TrimEnd(',', ' ') + " where 1 = 1";
             foreach (string name in keys.Keys)
             {
-                sql += " and " + name + " = @" + name;
+                sql += " where " + name + " = @" + name;
             }
-            return Execute(sql, keys, values);
+            return Execute("update " + owner.EntitySetName + " set " + sql.Substring(2), keys, values);
         }
     }
 }

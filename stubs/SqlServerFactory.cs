@@ -21,11 +21,6 @@ namespace SqlServerStandIn
             return new SqliteCommand();
         }
 
-        public override DbParameter CreateParameter()
-        {
-            return new SqliteParameter();
-        }
-
         public override DbDataAdapter CreateDataAdapter()
         {
             return new TsqlDataAdapter();

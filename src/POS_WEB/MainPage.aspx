@@ -14,7 +14,6 @@
 <form runat="server">
     <asp:DropDownList ID="ddlUSER" runat="server" DataSourceID="sdsPOS_USER" DataTextField="USER_NAME" DataValueField="USER_ID" />
     <asp:Button ID="btnLOGIN" runat="server" Text="登入" OnClick="btnLOGIN_Click" />
-    <%= Session["LoginUserName"] %>
     <a href="STK_Estimated.aspx?Sel=STK_Estimated">目標業績</a>
     <asp:SqlDataSource ID="sdsPOS_USER" runat="server" ConnectionString="<%$ ConnectionStrings:POS %>" ProviderName="<%$ ConnectionStrings:POS.ProviderName %>" SelectCommand="select USER_ID, USER_NAME from dbo.POS_USER" />
 </form>

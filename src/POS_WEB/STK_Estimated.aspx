@@ -4,7 +4,7 @@
 <head runat="server"><meta charset="utf-8" /><title>目標業績</title></head>
 <body>
 <form runat="server">
-<asp:ScriptManager ID="ScriptManager1" runat="server" />
+<asp:ScriptManager runat="server" />
 <dx:ASPxPageControl ID="ASPxPageControl1" runat="server">
 <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate>
     門市 <dx:ASPxComboBox ID="cbSTORE_NO" runat="server" DataSourceID="edsPOS_storedat" DataTextField="NM_STORE" DataValueField="NO_STORE" />

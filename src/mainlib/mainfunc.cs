@@ -58,7 +58,7 @@ namespace mainlib
 
         public string ISDBNULLT(object value)
         {
-            return value == null || value == DBNull.Value ? "" : value.ToString();
+            return Convert.ToString(value);
         }
 
         public int CheckBUDGETExist(string NO_STORE, DateTime SALE_DATE)

@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+
+// A user's browser on the started site (POS_WEB_URL): signs in through MainPage and posts a page's own form back.
+class Browser
+{
+    static readonly string Site = Environment.GetEnvironmentVariable("POS_WEB_URL");
+    HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+    public string Url;
+    public string Page;
+
+    public Browser(string user)
+    {
+        Get("MainPage.aspx");
+        Post("ddlUSER", user, "btnLOGIN", "登入");
+        Get("STK_Estimated.aspx?Sel=STK_Estimated");
+    }
+
+    void Take(HttpResponseMessage response)
+    {
+        Url = response.RequestMessage.RequestUri.ToString();
+        Page = WebUtility.HtmlDecode(response.Content.ReadAsStringAsync().Result);
+    }
+
+    public void Get(string path)
+    {
+        Take(client.GetAsync(Site + path).Result);
+    }
+
+    // Posts the form as a browser would, its enabled fields with these names set to these values.
+    public void Post(params string[] namesAndValues)
+    {
+        Dictionary<string, string> form = new Dictionary<string, string>();
+        foreach (Match input in Regex.Matches(Page, "<input ([^>]*)>"))
+        {
+            string attributes = input.Groups[1].Value;
+            if (!attributes.Contains("submit") && !attributes.Contains("disabled"))
+                form[Attribute(attributes, "name")] = Attribute(attributes, "value");
+        }
+        foreach (Match select in Regex.Matches(Page, "<select name=\"([^\"]*)\"(?! disabled)[\\s\\S]*?selected=\"selected\" value=\"([^\"]*)\""))
+        {
+            form[select.Groups[1].Value] = select.Groups[2].Value;
+        }
+        for (int i = 0; i < namesAndValues.Length; i += 2)
+        {
+            form[namesAndValues[i]] = namesAndValues[i + 1];
+        }
+        Take(client.PostAsync(Url, new FormUrlEncodedContent(form)).Result);
+    }
+
+    static string Attribute(string attributes, string name)
+    {
+        return Regex.Match(attributes, name + "=\"([^\"]*)\"").Groups[1].Value;
+    }
+
+    // Follows one of the grid's links (New, Edit, Update, Cancel), with these fields set.
+    public void Grid(string command, params string[] namesAndValues)
+    {
+        Post(namesAndValues.Concat(new[] { "__EVENTTARGET", "ASPxGridView1", "__EVENTARGUMENT", command }).ToArray());
+    }
+
+    public string Alert
+    {
+        get { return Regex.Match(Page, "alert\\('([^']*)'\\)").Groups[1].Value; }
+    }
+
+    // The grid's data rows: store name, date, amount, creator.
+    public List<string> Rows
+    {
+        get { return Regex.Matches(Page, "labNO_STORE\">([^<]*)</span></td><td>([^ ]*) [^<]*</td><td>([^<]*)</td><td>([^<]*)").Cast<Match>().Select(row => row.Result("$1 $2 $3 $4")).ToList(); }
+    }
+}
