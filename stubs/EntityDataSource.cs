@@ -1,6 +1,5 @@
-// Stand-in for System.Web.Entity's EntityDataSource, which Mono lacks: EntitySetName is the table and
-// Where the page's Entity SQL filter; it selects, inserts and updates through the connection string's
-// provider, converting the values it is given to the columns' types as Entity Framework does.
+// Stand-in for System.Web.Entity's EntityDataSource, which Mono lacks: EntitySetName is the table, Where the
+// page's Entity SQL filter; it selects, inserts and updates, converting values to the columns' types as EF does.
 using System.Collections;
 using System.Configuration;
 using System.Data;
@@ -30,7 +29,7 @@ namespace System.Web.UI.WebControls
             this.owner = owner;
         }
 
-        // A command on an open connection to the connection string that ConnectionString names ("name=...").
+        // A command on an open connection to the connection string named in ConnectionString ("name=...").
         DbCommand Command(string sql)
         {
             ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[owner.ConnectionString.Substring("name=".Length)];
@@ -59,7 +58,7 @@ namespace System.Web.UI.WebControls
             return Fill(where.Length == 0 ? "1 = 1" : where).DefaultView;
         }
 
-        // Runs an insert or update whose parameters are named by column, with each value converted to its column's type.
+        // Runs an insert or update with a parameter for each value, named by its column and converted to its type.
         int Execute(string sql, params IDictionary[] values)
         {
             DataRow row = Fill("0").NewRow();

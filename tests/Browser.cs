@@ -5,7 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 
-// A user's browser on the started site (POS_WEB_URL): signs in through MainPage and posts a page's own form back.
+// A user's browser on the site at POS_WEB_URL, signed in through MainPage.
 class Browser
 {
     static readonly string Site = Environment.GetEnvironmentVariable("POS_WEB_URL");
@@ -31,7 +31,7 @@ class Browser
         Take(client.GetAsync(Site + path).Result);
     }
 
-    // Posts the form as a browser would, its enabled fields with these names set to these values.
+    // Posts the page's form back as a browser would, with these fields set.
     public void Post(params string[] namesAndValues)
     {
         Dictionary<string, string> form = new Dictionary<string, string>();
@@ -57,7 +57,7 @@ class Browser
         return Regex.Match(attributes, name + "=\"([^\"]*)\"").Groups[1].Value;
     }
 
-    // Follows one of the grid's links (New, Edit, Update, Cancel), with these fields set.
+    // Follows the grid's link New, Edit (a key), Update or Cancel.
     public void Grid(string command, params string[] namesAndValues)
     {
         Post(namesAndValues.Concat(new[] { "__EVENTTARGET", "ASPxGridView1", "__EVENTARGUMENT", command }).ToArray());

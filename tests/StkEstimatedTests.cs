@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Each test drives STK_Estimated.aspx over HTTP as a signed-in user; "store" keeps 台中店 (S002), "hq" is head office.
+// "store" keeps 台中店 (S002); "hq" is head office.
 public class StkEstimatedTests
 {
     const string Amount = "ASPxGridView1$ESALE_AMT$Editor";
