@@ -1,5 +1,5 @@
 #!/bin/bash
-# Builds, serves a fresh copy of the site on ports 8181 and 9191, runs the tests under Mono, stops the site.
+# The README's test command.
 cd "$(dirname "$0")"
 dotnet build tests/tests.csproj -v q && dotnet build src/POS_WEB -v q || exit 1
 SITE=$(mktemp -d)

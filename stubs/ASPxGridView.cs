@@ -158,8 +158,8 @@ namespace DevExpress.Web.ASPxGridView
 
         void Update()
         {
-            Controls.Add(new Table());
-            CreateEditRow((Table)Controls[0], true);
+            View.Select(DataSourceSelectArguments.Empty, Build);
+            LoadPostData(this);
             ASPxDataValidationEventArgs validation = new ASPxDataValidationEventArgs();
             foreach (KeyValuePair<GridViewDataColumn, TextBox> editor in editors)
             {
@@ -186,8 +186,8 @@ namespace DevExpress.Web.ASPxGridView
             EditingKey = null;
         }
 
-        // Builds the edit row's templates and editors, data-bound and, when posted, holding what was posted.
-        void CreateEditRow(Table table, bool posted)
+        // Builds the edit row's templates and editors, data-bound.
+        void CreateEditRow(Table table)
         {
             TableRow row = AddRow(table, GridViewRowType.InlineEdit, Link("Update", "Update"), Link("Cancel", "Cancel"));
             foreach (GridViewDataColumn column in Columns)
@@ -206,17 +206,13 @@ namespace DevExpress.Web.ASPxGridView
                 }
             }
             row.DataBind();
-            if (posted)
-            {
-                LoadPostData(row);
-            }
         }
 
         void LoadPostData(Control control)
         {
             foreach (Control child in control.Controls)
             {
-                if (child is IPostBackDataHandler)
+                if (child is IPostBackDataHandler && Page.Request.Form[child.UniqueID] != null)
                     ((IPostBackDataHandler)child).LoadPostData(child.UniqueID, Page.Request.Form);
                 LoadPostData(child);
             }
@@ -224,7 +220,7 @@ namespace DevExpress.Web.ASPxGridView
 
         void AddEditRow(Table table, object item)
         {
-            CreateEditRow(table, failed != null);
+            CreateEditRow(table);
             ASPxDataInitNewRowEventArgs initNewRow = new ASPxDataInitNewRowEventArgs();
             if (failed == null && item == null)
             {
@@ -269,6 +265,8 @@ namespace DevExpress.Web.ASPxGridView
             base.OnPreRender(e);
             Controls.Clear();
             View.Select(DataSourceSelectArguments.Empty, Build);
+            if (failed != null)
+                LoadPostData(this);
         }
 
         void Build(IEnumerable data)
@@ -289,25 +287,22 @@ namespace DevExpress.Web.ASPxGridView
             foreach (object item in data)
             {
                 string key = DataBinder.GetPropertyValue(item, KeyFieldName).ToString();
+                TableRow row = AddRow(table, GridViewRowType.Data, Link("Edit", key));
+                foreach (GridViewDataColumn column in Columns)
+                {
+                    GridViewCell cell = new GridViewCell();
+                    row.Cells.Add(cell);
+                    cells[visibleIndex + column.FieldName] = cell;
+                    object value = DataBinder.GetPropertyValue(item, column.FieldName);
+                    if (column.DataItemTemplate != null)
+                        column.DataItemTemplate.InstantiateIn(cell);
+                    else
+                        cell.Text = Convert.ToString(value);
+                    prepared.Add(new ASPxGridViewTableDataCellEventArgs { DataColumn = column, VisibleIndex = visibleIndex, CellValue = value });
+                }
                 if (key == EditingKey)
                 {
                     AddEditRow(table, item);
-                }
-                else
-                {
-                    TableRow row = AddRow(table, GridViewRowType.Data, Link("Edit", key));
-                    foreach (GridViewDataColumn column in Columns)
-                    {
-                        GridViewCell cell = new GridViewCell();
-                        row.Cells.Add(cell);
-                        cells[visibleIndex + column.FieldName] = cell;
-                        object value = DataBinder.GetPropertyValue(item, column.FieldName);
-                        if (column.DataItemTemplate != null)
-                            column.DataItemTemplate.InstantiateIn(cell);
-                        else
-                            cell.Text = Convert.ToString(value);
-                        prepared.Add(new ASPxGridViewTableDataCellEventArgs { DataColumn = column, VisibleIndex = visibleIndex, CellValue = value });
-                    }
                 }
                 visibleIndex++;
             }

@@ -41,7 +41,7 @@ class Browser
             if (!attributes.Contains("submit") && !attributes.Contains("disabled"))
                 form[Attribute(attributes, "name")] = Attribute(attributes, "value");
         }
-        foreach (Match select in Regex.Matches(Page, "<select name=\"([^\"]*)\"(?! disabled)[\\s\\S]*?selected=\"selected\" value=\"([^\"]*)\""))
+        foreach (Match select in Regex.Matches(Page, "<select name=\"([^\"]*)\"(?! disabled)(?:[^<]|</?o)*?selected=\"selected\" value=\"([^\"]*)\""))
         {
             form[select.Groups[1].Value] = select.Groups[2].Value;
         }

@@ -72,6 +72,10 @@ public class StkEstimatedTests
         Query(hq, "S003", new DateTime(2025, 3, 2), new DateTime(2025, 3, 3));
         Assert.Equal(new[] { Row("高雄店", new DateTime(2025, 3, 2), 300, "陳總部"), Row("高雄店", new DateTime(2025, 3, 3), 300, "陳總部") }, hq.Rows);
         Assert.Contains("onmouseover=\"defcolor=this.style.backgroundColor;", hq.Page);
+        Query(hq, "S003", new DateTime(2025, 3, 4), new DateTime(2025, 3, 4));
+        EditRowOf(hq, new DateTime(2025, 3, 4));
+        hq.Grid("Update", Amount, "400");
+        Assert.Equal(new[] { Row("高雄店", new DateTime(2025, 3, 4), 400, "陳總部") }, hq.Rows);
         Query(hq, "S003", new DateTime(2025, 3, 3), new DateTime(2025, 3, 2));
         Assert.Equal("查詢區間 日期迄天 不可小於 日期起天", hq.Alert);
         Assert.Contains("value=\"2025-03-03\" name=\"deENDDT\"", hq.Page);

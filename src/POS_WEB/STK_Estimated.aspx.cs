@@ -175,6 +175,8 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                         }
                     }
                 }
+                if (Page.IsPostBack)
+                    strNO_STORE = ((ITextControl)cbSTORE_NO).Text.Split(';')[0].Trim();
                 edsPOS_BUDGET.Where = string.Format("it.NO_STORE = '{0}' and it.SALE_DATE >= datetime'{1}' and it.SALE_DATE <= datetime'{2}'", EsqlText(strNO_STORE), deBEGDT.Date.ToString("yyyy-MM-dd 00:00:00"), deENDDT.Date.ToString("yyyy-MM-dd 23:59:59"));
             }
         }
@@ -360,9 +362,9 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         else
         {
             strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
+            strNO_STORE = ((ITextControl)cbSTORE_NO).Text;
         }
 
-        strNO_STORE = ((ITextControl)cbSTORE_NO).Text;
         string[] NO_STORE = strNO_STORE.Split(';');
         strNO_STORE = NO_STORE[0].Trim();
         edsPOS_BUDGET.Where = string.Format("it.NO_STORE = '{0}' and it.SALE_DATE >= datetime'{1}' and it.SALE_DATE <= datetime'{2}'", EsqlText(strNO_STORE), deBEGDT.Date.ToString("yyyy-MM-dd 00:00:00"), deENDDT.Date.ToString("yyyy-MM-dd 23:59:59"));
@@ -427,9 +429,9 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         else
         {
             strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
+            strNO_STORE = ((ITextControl)cbSTORE_NO).Text;
         }
 
-        strNO_STORE = ((ITextControl)cbSTORE_NO).Text;
         string[] NO_STORE = strNO_STORE.Split(';');
         strNO_STORE = NO_STORE[0].Trim();
         edsPOS_BUDGET.Where = string.Format("it.NO_STORE = '{0}' and it.SALE_DATE >= datetime'{1}' and it.SALE_DATE <= datetime'{2}'", EsqlText(strNO_STORE), deBEGDT.Date.ToString("yyyy-MM-dd 00:00:00"), deENDDT.Date.ToString("yyyy-MM-dd 23:59:59"));
@@ -463,9 +465,9 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         else
         {
             strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
+            strNO_STORE = ((ITextControl)cbSTORE_NO).Text;
         }
 
-        strNO_STORE = ((ITextControl)cbSTORE_NO).Text;
         string[] NO_STORE = strNO_STORE.Split(';');
         strNO_STORE = NO_STORE[0].Trim();
         edsPOS_BUDGET.Where = string.Format("it.NO_STORE = '{0}' and it.SALE_DATE >= datetime'{1}' and it.SALE_DATE <= datetime'{2}'", EsqlText(strNO_STORE), deBEGDT.Date.ToString("yyyy-MM-dd 00:00:00"), deENDDT.Date.ToString("yyyy-MM-dd 23:59:59"));

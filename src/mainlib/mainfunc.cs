@@ -19,9 +19,10 @@ namespace mainlib
         }
 
         // A command whose parameters @p0, @p1, ... hold the values in order.
-        private DbCommand Command(DbConnection conn, string sql, params object[] values)
+        private DbCommand Command(DbConnection conn, DbTransaction tran, string sql, params object[] values)
         {
             DbCommand cmd = conn.CreateCommand();
+            cmd.Transaction = tran;
             cmd.CommandText = sql;
             for (int i = 0; i < values.Length; i++)
             {
@@ -37,7 +38,7 @@ namespace mainlib
         {
             using (DbConnection conn = Open())
             {
-                return Command(conn, sql, values).ExecuteScalar();
+                return Command(conn, null, sql, values).ExecuteScalar();
             }
         }
 
@@ -82,10 +83,10 @@ namespace mainlib
                 {
                     for (DateTime day = BEGDT.Date; day <= ENDDT.Date; day = day.AddDays(1))
                     {
-                        if (Command(conn, "update POS_BUDGET set SALE_AMT = @p0, CREATE_ID = @p1, CREATE_DT = @p2 where NO_STORE = @p3 and SALE_DATE >= @p4 and SALE_DATE < @p5",
+                        if (Command(conn, tran, "update POS_BUDGET set SALE_AMT = @p0, CREATE_ID = @p1, CREATE_DT = @p2 where NO_STORE = @p3 and SALE_DATE >= @p4 and SALE_DATE < @p5",
                             SALE_AMT, userName, DateTime.Now, NO_STORE, day, day.AddDays(1)).ExecuteNonQuery() == 0)
                         {
-                            Command(conn, "insert into POS_BUDGET (MsgId, NO_STORE, SALE_DATE, SALE_AMT, CREATE_ID, CREATE_DT) values (@p0, @p1, @p2, @p3, @p4, @p5)",
+                            Command(conn, tran, "insert into POS_BUDGET (MsgId, NO_STORE, SALE_DATE, SALE_AMT, CREATE_ID, CREATE_DT) values (@p0, @p1, @p2, @p3, @p4, @p5)",
                                 Guid.NewGuid().ToString(), NO_STORE, day, SALE_AMT, userName, DateTime.Now).ExecuteNonQuery();
                         }
                     }
