@@ -37,8 +37,8 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
     protected System.Web.UI.WebControls.EntityDataSource edsPOS_storedat;
     protected System.Web.UI.WebControls.SqlDataSource SqlDataSource1;
     protected DevExpress.Web.ASPxTabControl.ASPxPageControl ASPxPageControl1;
-    private int COSNT_SUCCEED = 0;
-    private int COSNT_FAILURE = 1;
+    private int CONST_SUCCEED = 0;
+    private int CONST_FAILURE = 1;
 
     public T FindControl<T>(String id) where T : Control
     {
@@ -184,7 +184,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
 
     protected void ASPxGridView1_InitNewRow(object sender, DevExpress.Web.Data.ASPxDataInitNewRowEventArgs e)
     {
-        ASPxGridView detailGrid = sender as ASPxGridView;
+        ASPxGridView grid = sender as ASPxGridView;
         e.NewValues["MsgId"] = Guid.NewGuid().ToString();
         e.NewValues["NO_STORE"] = "";
         e.NewValues["SALE_DATE"] = DateTime.Now;
@@ -192,10 +192,10 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         e.NewValues["CREATE_ID"] = Session["LoginUserName"].ToString();
         e.NewValues["CREATE_DT"] = DateTime.Now;
 
-        GridViewDataColumn OF = (GridViewDataColumn)detailGrid.Columns["NO_STORE"];
-        ASPxComboBox DropListOF = detailGrid.FindEditRowCellTemplateControl(OF, "cbNO_STORE") as ASPxComboBox;
-        DropListOF.SelectedIndex = 0;
-        e.NewValues["NO_STORE"] = (DropListOF.SelectedItem.Value).ToString();
+        GridViewDataColumn colNO_STORE = (GridViewDataColumn)grid.Columns["NO_STORE"];
+        ASPxComboBox cbNO_STORE = grid.FindEditRowCellTemplateControl(colNO_STORE, "cbNO_STORE") as ASPxComboBox;
+        cbNO_STORE.SelectedIndex = 0;
+        e.NewValues["NO_STORE"] = (cbNO_STORE.SelectedItem.Value).ToString();
     }
 
     protected void ASPxGridView1_CellEditorInitialize(object sender, ASPxGridViewEditorEventArgs e)
@@ -225,12 +225,12 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         e.NewValues["CREATE_ID"] = Session["LoginUserName"].ToString();
         e.NewValues["CREATE_DT"] = DateTime.Now;
 
-        ASPxGridView detailGrid = sender as ASPxGridView;
-        if (detailGrid != null)
+        ASPxGridView grid = sender as ASPxGridView;
+        if (grid != null)
         {
-            GridViewDataColumn OF = (GridViewDataColumn)detailGrid.Columns["NO_STORE"];
-            ASPxComboBox DropListOF = detailGrid.FindEditRowCellTemplateControl(OF, "cbNO_STORE") as ASPxComboBox;
-            e.NewValues["NO_STORE"] = (DropListOF.SelectedItem.Value).ToString();
+            GridViewDataColumn colNO_STORE = (GridViewDataColumn)grid.Columns["NO_STORE"];
+            ASPxComboBox cbNO_STORE = grid.FindEditRowCellTemplateControl(colNO_STORE, "cbNO_STORE") as ASPxComboBox;
+            e.NewValues["NO_STORE"] = (cbNO_STORE.SelectedItem.Value).ToString();
         }
     }
 
@@ -251,9 +251,9 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         {
             try
             {
-                int rowCount = Convert.ToInt32(e.NewValues["SALE_AMT"]);
+                int SALE_AMT = Convert.ToInt32(e.NewValues["SALE_AMT"]);
 
-                if (rowCount <= 0)
+                if (SALE_AMT <= 0)
                 {
                     this.AddError(e.Errors, ASPxGridView1.Columns["SALE_AMT"], "請輸入目標業績");
                     errMsg += "(目標業績)";
@@ -281,19 +281,19 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
             {
                 try
                 {
-                    string strNP_STORE = string.Empty;
+                    string strNO_STORE = string.Empty;
 
-                    ASPxGridView detailGrid = sender as ASPxGridView;
-                    if (detailGrid != null)
+                    ASPxGridView grid = sender as ASPxGridView;
+                    if (grid != null)
                     {
-                        GridViewDataColumn OF = (GridViewDataColumn)detailGrid.Columns["NO_STORE"];
-                        ASPxComboBox DropListOF = detailGrid.FindEditRowCellTemplateControl(OF, "cbNO_STORE") as ASPxComboBox;
-                        e.NewValues["NO_STORE"] = (DropListOF.SelectedItem.Value).ToString();
-                        strNP_STORE = (DropListOF.SelectedItem.Value).ToString();
+                        GridViewDataColumn colNO_STORE = (GridViewDataColumn)grid.Columns["NO_STORE"];
+                        ASPxComboBox cbNO_STORE = grid.FindEditRowCellTemplateControl(colNO_STORE, "cbNO_STORE") as ASPxComboBox;
+                        e.NewValues["NO_STORE"] = (cbNO_STORE.SelectedItem.Value).ToString();
+                        strNO_STORE = (cbNO_STORE.SelectedItem.Value).ToString();
                     }
 
                     System.DateTime SALE_DATE = Convert.ToDateTime(cd.ISDBNULLT(e.NewValues["SALE_DATE"]));
-                    int rowCount= cd.CheckBUDGETExist(strNP_STORE, SALE_DATE);
+                    int rowCount= cd.CheckBUDGETExist(strNO_STORE, SALE_DATE);
                     if (rowCount > 0)
                     {
                         this.AddError(e.Errors, ASPxGridView1.Columns["SALE_DATE"], String.Format("營業日期({0})已經存在",SALE_DATE.ToShortDateString()));
@@ -390,20 +390,20 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                 lbl.Text = POS_NM_STORE.NM_STORE;
 
                 //to select the given dat columns value
-                ASPxComboBox ADataColumn = FindControl<ASPxComboBox>(grid, "cbNO_STORE");
-                if (ADataColumn != null)
+                ASPxComboBox cbNO_STORE = FindControl<ASPxComboBox>(grid, "cbNO_STORE");
+                if (cbNO_STORE != null)
                 {
-                    if (ADataColumn.Items.Count == 1)
-                        ADataColumn.SelectedIndex = 0;
+                    if (cbNO_STORE.Items.Count == 1)
+                        cbNO_STORE.SelectedIndex = 0;
                     else
                     {
-                        for (int i = 0; i < ADataColumn.Items.Count; i++)
+                        for (int i = 0; i < cbNO_STORE.Items.Count; i++)
                         {
-                            string TextFlag = (ADataColumn.Items[i].Value).ToString();
+                            string TextFlag = (cbNO_STORE.Items[i].Value).ToString();
                             bool chkflag = false;
                             if (TextFlag.Equals(fd.ISDBNULLT((e.CellValue).ToString())))
                             {
-                                ADataColumn.SelectedIndex = i;
+                                cbNO_STORE.SelectedIndex = i;
                                 chkflag = true;
                             }
                             if (chkflag) { break; }
@@ -411,7 +411,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                     }
                     
                     if(!(ASPxGridView1.IsNewRowEditing))
-                        ADataColumn.Enabled = false;
+                        cbNO_STORE.Enabled = false;
                 }
             }
         }
@@ -444,12 +444,12 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         e.NewValues["CREATE_ID"] = Session["LoginUserName"].ToString();
         e.NewValues["CREATE_DT"] = DateTime.Now;
 
-        ASPxGridView detailGrid = sender as ASPxGridView;
-        if (detailGrid != null)
+        ASPxGridView grid = sender as ASPxGridView;
+        if (grid != null)
         {
-            GridViewDataColumn OF = (GridViewDataColumn)detailGrid.Columns["NO_STORE"];
-            ASPxComboBox DropListOF = detailGrid.FindEditRowCellTemplateControl(OF, "cbNO_STORE") as ASPxComboBox;
-            e.NewValues["NO_STORE"] = (DropListOF.SelectedItem.Value).ToString();
+            GridViewDataColumn colNO_STORE = (GridViewDataColumn)grid.Columns["NO_STORE"];
+            ASPxComboBox cbNO_STORE = grid.FindEditRowCellTemplateControl(colNO_STORE, "cbNO_STORE") as ASPxComboBox;
+            e.NewValues["NO_STORE"] = (cbNO_STORE.SelectedItem.Value).ToString();
         }
     }
 
@@ -520,7 +520,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         strNO_STORE = NO_STORE[0].Trim();
 
         int intSTATUS = fd.wrPOS_BUDGET(strNO_STORE, BEGDT, ENDDT, SALE_AMT, Session["LoginUserName"].ToString());
-        if (intSTATUS == COSNT_SUCCEED)
+        if (intSTATUS == CONST_SUCCEED)
         {
             showAlert("整批帶入新增完成，請重新查詢以取得最新數據！");
         }
