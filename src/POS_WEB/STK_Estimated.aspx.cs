@@ -106,8 +106,8 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                 return;
             }
 
-            deENDDT.Date = (DateTime.Now.AddMonths(1)).AddDays(-(DateTime.Now.AddMonths(1).Day));
-            deBEGDT.Date = DateTime.Now.AddDays(-(((System.DateTime)DateTime.Now).Day - 1));
+            deENDDT.Date = DateTime.Now.AddMonths(1).AddDays(-DateTime.Now.AddMonths(1).Day);
+            deBEGDT.Date = DateTime.Now.AddDays(-(DateTime.Now.Day - 1));
 
             string strNO_STORE = "";
             System.Data.DataView ADataView;
@@ -176,7 +176,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                     }
                 }
                 if (Page.IsPostBack)
-                    strNO_STORE = ((ITextControl)cbSTORE_NO).Text.Split(';')[0].Trim();
+                    strNO_STORE = cbSTORE_NO.Text.Split(';')[0].Trim();
                 edsPOS_BUDGET.Where = string.Format("it.NO_STORE = '{0}' and it.SALE_DATE >= datetime'{1}' and it.SALE_DATE <= datetime'{2}'", EsqlText(strNO_STORE), deBEGDT.Date.ToString("yyyy-MM-dd 00:00:00"), deENDDT.Date.ToString("yyyy-MM-dd 23:59:59"));
             }
         }
@@ -208,14 +208,14 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
             if (colName == "SALE_DATE")
             {
                 e.Editor.ReadOnly = true;
-                ((WebControl)e.Editor).BackColor = System.Drawing.Color.LightGray;
+                e.Editor.BackColor = System.Drawing.Color.LightGray;
             }
         }
 
         if (colName == "CREATE_ID" || colName == "CREATE_DT")
         {
             e.Editor.ReadOnly = true;
-            ((WebControl)e.Editor).BackColor = System.Drawing.Color.LightGray;
+            e.Editor.BackColor = System.Drawing.Color.LightGray;
         }
     }
 
@@ -343,10 +343,9 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
     {
         mainfunc fd = new mainfunc();
 
-        System.DateTime BEGDT = Convert.ToDateTime(((ITextControl)deBEGDT).Text);
-        System.DateTime ENDDT = Convert.ToDateTime(((ITextControl)deENDDT).Text);
-        TimeSpan span = new TimeSpan(((System.DateTime)ENDDT).Ticks - ((System.DateTime)BEGDT).Ticks);
-        int IDays = (int)span.Days;
+        System.DateTime BEGDT = Convert.ToDateTime(deBEGDT.Text);
+        System.DateTime ENDDT = Convert.ToDateTime(deENDDT.Text);
+        int IDays = (ENDDT - BEGDT).Days;
         if (IDays < 0)
         {
             deENDDT.Date = deBEGDT.Date;
@@ -362,7 +361,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         else
         {
             strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
-            strNO_STORE = ((ITextControl)cbSTORE_NO).Text;
+            strNO_STORE = cbSTORE_NO.Text;
         }
 
         string[] NO_STORE = strNO_STORE.Split(';');
@@ -429,7 +428,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         else
         {
             strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
-            strNO_STORE = ((ITextControl)cbSTORE_NO).Text;
+            strNO_STORE = cbSTORE_NO.Text;
         }
 
         string[] NO_STORE = strNO_STORE.Split(';');
@@ -465,7 +464,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         else
         {
             strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
-            strNO_STORE = ((ITextControl)cbSTORE_NO).Text;
+            strNO_STORE = cbSTORE_NO.Text;
         }
 
         string[] NO_STORE = strNO_STORE.Split(';');
@@ -477,10 +476,9 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
     {
         mainfunc fd = new mainfunc();
 
-        System.DateTime BEGDT = Convert.ToDateTime(((ITextControl)deBEGDT2).Text);
-        System.DateTime ENDDT = Convert.ToDateTime(((ITextControl)deENDDT2).Text);
-        TimeSpan span = new TimeSpan(((System.DateTime)ENDDT).Ticks - ((System.DateTime)BEGDT).Ticks);
-        int IDays = (int)span.Days;
+        System.DateTime BEGDT = Convert.ToDateTime(deBEGDT2.Text);
+        System.DateTime ENDDT = Convert.ToDateTime(deENDDT2.Text);
+        int IDays = (ENDDT - BEGDT).Days;
         if (IDays < 0)
         {
             deENDDT2.Date = deBEGDT2.Date;
@@ -493,7 +491,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
             return;
         }
 
-        string strSALE_AMT = fd.ISDBNULLT(((ITextControl)tbSALE_AMT).Text);
+        string strSALE_AMT = fd.ISDBNULLT(tbSALE_AMT.Text);
         if (strSALE_AMT.Length == 0)
         {
             showAlert("目標業績０，整批帶入失敗！");
@@ -502,7 +500,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         int SALE_AMT = 0;
         try
         {
-            SALE_AMT = Convert.ToInt32(fd.ISDBNULLT(((ITextControl)tbSALE_AMT).Text));
+            SALE_AMT = Convert.ToInt32(fd.ISDBNULLT(tbSALE_AMT.Text));
             if (SALE_AMT <= 0)
             {
                 showAlert("目標業績不可小於或等於０，整批帶入失敗！");
@@ -515,7 +513,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
             return;
         }
 
-        string strNO_STORE = ((ITextControl)cbSTORE_NO2).Text;
+        string strNO_STORE = cbSTORE_NO2.Text;
         string[] NO_STORE = strNO_STORE.Split(';');
         strNO_STORE = NO_STORE[0].Trim();
 
