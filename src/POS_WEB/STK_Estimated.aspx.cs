@@ -122,7 +122,6 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
             else
             {
                 strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
-                ADataView = new System.Data.DataView();
                 SqlDataSource1.SelectCommand = "select top 1 NO_STORE from dbo.POS_storedat order by NO_STORE";
                 SqlDataSource1.SelectParameters.Clear();
                 ADataView = (System.Data.DataView)SqlDataSource1.Select(new System.Web.UI.DataSourceSelectArguments());
@@ -160,7 +159,6 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
             else
             {
                 strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
-                ADataView = new System.Data.DataView();
                 SqlDataSource1.SelectCommand = "select top 1 NO_STORE from dbo.POS_storedat order by NO_STORE";
                 SqlDataSource1.SelectParameters.Clear();
                 ADataView = (System.Data.DataView)SqlDataSource1.Select(new System.Web.UI.DataSourceSelectArguments());
@@ -195,7 +193,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         GridViewDataColumn colNO_STORE = (GridViewDataColumn)grid.Columns["NO_STORE"];
         ASPxComboBox cbNO_STORE = grid.FindEditRowCellTemplateControl(colNO_STORE, "cbNO_STORE") as ASPxComboBox;
         cbNO_STORE.SelectedIndex = 0;
-        e.NewValues["NO_STORE"] = (cbNO_STORE.SelectedItem.Value).ToString();
+        e.NewValues["NO_STORE"] = cbNO_STORE.SelectedItem.Value.ToString();
     }
 
     protected void ASPxGridView1_CellEditorInitialize(object sender, ASPxGridViewEditorEventArgs e)
@@ -230,7 +228,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         {
             GridViewDataColumn colNO_STORE = (GridViewDataColumn)grid.Columns["NO_STORE"];
             ASPxComboBox cbNO_STORE = grid.FindEditRowCellTemplateControl(colNO_STORE, "cbNO_STORE") as ASPxComboBox;
-            e.NewValues["NO_STORE"] = (cbNO_STORE.SelectedItem.Value).ToString();
+            e.NewValues["NO_STORE"] = cbNO_STORE.SelectedItem.Value.ToString();
         }
     }
 
@@ -288,8 +286,8 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                     {
                         GridViewDataColumn colNO_STORE = (GridViewDataColumn)grid.Columns["NO_STORE"];
                         ASPxComboBox cbNO_STORE = grid.FindEditRowCellTemplateControl(colNO_STORE, "cbNO_STORE") as ASPxComboBox;
-                        e.NewValues["NO_STORE"] = (cbNO_STORE.SelectedItem.Value).ToString();
-                        strNO_STORE = (cbNO_STORE.SelectedItem.Value).ToString();
+                        e.NewValues["NO_STORE"] = cbNO_STORE.SelectedItem.Value.ToString();
+                        strNO_STORE = cbNO_STORE.SelectedItem.Value.ToString();
                     }
 
                     System.DateTime SALE_DATE = Convert.ToDateTime(cd.ISDBNULLT(e.NewValues["SALE_DATE"]));
@@ -360,7 +358,6 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         }
         else
         {
-            strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
             strNO_STORE = cbSTORE_NO.Text;
         }
 
@@ -382,7 +379,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
 
                 cPOS_NM_STORE POS_NM_STORE = new cPOS_NM_STORE();
                 POS_NM_STORE.MsgId = "";
-                POS_NM_STORE.NO_STORE = fd.ISDBNULLT((e.CellValue).ToString());
+                POS_NM_STORE.NO_STORE = fd.ISDBNULLT(e.CellValue.ToString());
                 POS_NM_STORE.NM_STORE = "";
                 POS_NM_STORE.KEY_TEXT = "";
                 POS_NM_STORE = fd.GetPOS_NM_STORE(POS_NM_STORE);
@@ -398,14 +395,11 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                     {
                         for (int i = 0; i < cbNO_STORE.Items.Count; i++)
                         {
-                            string TextFlag = (cbNO_STORE.Items[i].Value).ToString();
-                            bool chkflag = false;
-                            if (TextFlag.Equals(fd.ISDBNULLT((e.CellValue).ToString())))
+                            if (cbNO_STORE.Items[i].Value.ToString().Equals(fd.ISDBNULLT(e.CellValue.ToString())))
                             {
                                 cbNO_STORE.SelectedIndex = i;
-                                chkflag = true;
+                                break;
                             }
-                            if (chkflag) { break; }
                         }
                     }
                     
@@ -427,7 +421,6 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         }
         else
         {
-            strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
             strNO_STORE = cbSTORE_NO.Text;
         }
 
@@ -438,8 +431,6 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
 
     protected void ASPxGridView1_RowUpdating(object sender, DevExpress.Web.Data.ASPxDataUpdatingEventArgs e)
     {
-        mainfunc fd = new mainfunc();
-
         e.NewValues["CREATE_ID"] = Session["LoginUserName"].ToString();
         e.NewValues["CREATE_DT"] = DateTime.Now;
 
@@ -448,7 +439,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         {
             GridViewDataColumn colNO_STORE = (GridViewDataColumn)grid.Columns["NO_STORE"];
             ASPxComboBox cbNO_STORE = grid.FindEditRowCellTemplateControl(colNO_STORE, "cbNO_STORE") as ASPxComboBox;
-            e.NewValues["NO_STORE"] = (cbNO_STORE.SelectedItem.Value).ToString();
+            e.NewValues["NO_STORE"] = cbNO_STORE.SelectedItem.Value.ToString();
         }
     }
 
@@ -463,7 +454,6 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         }
         else
         {
-            strNO_STORE = fd.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
             strNO_STORE = cbSTORE_NO.Text;
         }
 
@@ -500,7 +490,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         int SALE_AMT = 0;
         try
         {
-            SALE_AMT = Convert.ToInt32(fd.ISDBNULLT(tbSALE_AMT.Text));
+            SALE_AMT = Convert.ToInt32(strSALE_AMT);
             if (SALE_AMT <= 0)
             {
                 showAlert("目標業績不可小於或等於０，整批帶入失敗！");
