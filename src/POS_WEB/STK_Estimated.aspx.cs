@@ -236,14 +236,14 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
     {
         mainfunc cd = new mainfunc();
 
-        bool ERRORIS = false;
+        bool isError = false;
         string errMsg = "";
 
         if (cd.ISDBNULLT(e.NewValues["SALE_AMT"]).Length == 0)
         {
             this.AddError(e.Errors, ASPxGridView1.Columns["SALE_AMT"], "請輸入目標業績");
             errMsg += "(目標業績)";
-            ERRORIS = true;
+            isError = true;
         }
         else
         {
@@ -255,7 +255,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                 {
                     this.AddError(e.Errors, ASPxGridView1.Columns["SALE_AMT"], "請輸入目標業績");
                     errMsg += "(目標業績)";
-                    ERRORIS = true;
+                    isError = true;
                 }
             }
             catch (Exception)
@@ -263,7 +263,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                 
                 this.AddError(e.Errors, ASPxGridView1.Columns["SALE_AMT"], "請輸入目標業績");
                 errMsg += "(目標業績)";
-                ERRORIS = true;
+                isError = true;
             }
         }
 
@@ -271,7 +271,7 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
         {
             this.AddError(e.Errors, ASPxGridView1.Columns["SALE_DATE"], "請輸入營業日期");
             errMsg += "(營業日期)";
-            ERRORIS = true;
+            isError = true;
         }
         else
         {
@@ -295,19 +295,19 @@ public class STK_Estimated : System.Web.UI.Page, System.Web.SessionState.IRequir
                     if (rowCount > 0)
                     {
                         this.AddError(e.Errors, ASPxGridView1.Columns["SALE_DATE"], String.Format("營業日期({0})已經存在",SALE_DATE.ToShortDateString()));
-                        ERRORIS = true;
+                        isError = true;
                     }
                 }
                 catch (Exception ex)
                 {
                     this.AddError(e.Errors, ASPxGridView1.Columns["SALE_DATE"], ex.ToString());
                     errMsg += "(營業日期)";
-                    ERRORIS = true;
+                    isError = true;
                 }
             }
         }
 
-        if (ERRORIS)
+        if (isError)
         {
             if (ASPxGridView1.IsNewRowEditing)
                 e.RowError = "新增錯誤" + errMsg;
